@@ -62,6 +62,11 @@ public class CompletedPanelManager : MonoBehaviour
 
     public void ClickedMultiplier()
     {
+        // The X5 reward is paid by HandleReward once the rewarded ad has been watched, and only once.
+        if (!canChoose)
+            return;
+
+        RewardedAds.Show(HandleReward);
     }
 
     public void HandleReward()

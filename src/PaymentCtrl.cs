@@ -19,7 +19,7 @@ public class PaymentCtrl : MonoBehaviour
 	private string appServerSecret = "YOUR_APP_SERVER_SECRET";
 
 	private string testUrl = "https://paymentcenter-test.example";
-	private string realUrl = "https://paymentcenter.example";
+	public string realUrl = "https://paymentcenter.example";
 	private string thisUrl = "";
 
 	public UniWebView uniWebView;
