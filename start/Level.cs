@@ -105,8 +105,9 @@ public static class Level
         var count = Obj("Count", bubble.transform, Vector3.zero);
         count.AddComponent<BodyCountTextSnake>().countText = count.AddComponent<TextMeshProUGUI>();
         Obj("Arrow", label.transform, new Vector3(0, -0.5f, 0)).AddComponent<Image>();
-        var smoke = Obj("Smoke", head.transform, new Vector3(0, -0.55f, 0));
-        Collider<BoxCollider>(smoke, true).size = new Vector3(1, 0.3f, 1);
+        // Dust when the head touches the ground; the box holds the head's centre, so the head's rays skip it.
+        var smoke = Obj("Smoke", head.transform, new Vector3(0, -0.3f, 0));
+        Collider<BoxCollider>(smoke, true).size = new Vector3(0.6f, 0.8f, 0.6f);
         smoke.AddComponent<UnityEngine.VFX.VisualEffect>();
         smoke.AddComponent<SmokeControl>();
         return head;
@@ -237,7 +238,8 @@ public static class Level
         return end;
     }
 
-    public static void Build()
+    /// <summary>What every scene holds: the resources, the managers, the camera rig and the UI.</summary>
+    public static Screens Basics()
     {
         Resources();
         new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -248,6 +250,37 @@ public static class Level
         cam.transform.localRotation = Quaternion.Euler(new Vector3(40, 0, 0));
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
+        return BuildUI(UI("Canvas", null, 540, 960).transform);
+    }
+
+    public static SnakeController Player(Screens screens)
+    {
+        var player = Snake("Snake", new Vector3(0, 0.6f, 0), 1);
+        player.startPanel = screens.startPanel;
+        player.completedPanel = screens.completedPanel;
+        player.failedPanel = screens.failedPanel;
+        return player;
+    }
+
+    /// <summary>A pipe at z: its clip carries the head and frees it by an event; the end of the pipe frees it too.</summary>
+    public static GameObject Pipe(float z)
+    {
+        var pipe = Obj("Pipe", null, new Vector3(0, 0, z));
+        var ride = new AnimationClip { length = 1.5f };
+        ride.AddEvent(new AnimationEvent { time = 1.2f, functionName = "SetPlayerFree" });
+        var pipeAnimation = pipe.AddComponent<Animation>();
+        pipeAnimation.playAutomatically = false;
+        pipeAnimation.AddClip(ride, "PipeRide");
+        pipeAnimation.clip = ride;
+        pipe.AddComponent<SnakeHolder>();
+        Sensor<SnakeAnimPositioner>("Positioner", pipe.transform, new Vector3(0, 1, 0), new Vector3(6, 2, 0.5f));
+        Collider<BoxCollider>(Obj("EndOfPipe", null, new Vector3(0, 1, z + 3), new Vector3(7, 3, 0.5f)), true);
+        return pipe;
+    }
+
+    public static void Build()
+    {
+        var canvas = Basics();
 
         // Ground, with a river on the right that is reached over a sunken bank.
         Ground("Ground", new Vector3(0, -0.5f, 19.5f), new Vector3(7, 1, 49));
@@ -255,9 +288,6 @@ public static class Level
         Ground("GroundBank", new Vector3(2, -3, 45), new Vector3(3, 1, 2));
         Obj("Water", null, new Vector3(2, -3.5f, 49), new Vector3(3, 1, 6)).AddComponent<BoxCollider>();
         Ground("Ground", new Vector3(0, -0.5f, 76), new Vector3(7, 1, 48));
-
-        var ui = UI("Canvas", null, 540, 960).transform;
-        var canvas = BuildUI(ui);
 
         Sensor<TutorialBoxSensor>("TutorialBoxSensor", null, new Vector3(0, 1, 8), new Vector3(7, 3, 1))
             .GetComponent<TutorialBoxSensor>().typeOfTutorialToShow = TutorialBox.TutorialType.EatSphere;
@@ -281,17 +311,7 @@ public static class Level
         Obstacle("Obstacle", new Vector3(-1.5f, 0.75f, 64), new Vector3(1, 1.5f, 1));
         Sensor<TransparentSensorEnemyStop>("EnemyStop", null, new Vector3(0, 1, 70), new Vector3(7, 3, 0.5f));
 
-        // The pipe: its clip carries the head and frees it by an event; the end of the pipe frees it too.
-        var pipe = Obj("Pipe", null, new Vector3(0, 0, 80));
-        var ride = new AnimationClip { length = 1.5f };
-        ride.AddEvent(new AnimationEvent { time = 1.2f, functionName = "SetPlayerFree" });
-        var pipeAnimation = pipe.AddComponent<Animation>();
-        pipeAnimation.playAutomatically = false;
-        pipeAnimation.AddClip(ride, "PipeRide");
-        pipeAnimation.clip = ride;
-        pipe.AddComponent<SnakeHolder>();
-        Sensor<SnakeAnimPositioner>("Positioner", pipe.transform, new Vector3(0, 1, 0), new Vector3(6, 2, 0.5f));
-        Collider<BoxCollider>(Obj("EndOfPipe", null, new Vector3(0, 1, 83), new Vector3(7, 3, 0.5f)), true);
+        Pipe(80);
 
         var flame = Obstacle("FlameObstacle", new Vector3(2, 0.75f, 90), new Vector3(2, 1.5f, 1));
         flame.AddComponent<FlameControl>();
@@ -303,10 +323,7 @@ public static class Level
         spawner.spacing = 4;
         spawner.levelEndPrefab = LevelEndPrefab(spawner.spawnThisCountOfLevelEnds, spawner.spacing);
 
-        var player = Snake("Snake", new Vector3(0, 0.6f, 0), 1);
-        player.startPanel = canvas.startPanel;
-        player.completedPanel = canvas.completedPanel;
-        player.failedPanel = canvas.failedPanel;
+        Player(canvas);
     }
 
     public class Screens

@@ -70,6 +70,12 @@ public static class Program
                 case "click" when words.Length > 1:
                     var target = GameObject.Find(words[1]);
                     if (target == null || !(target.transform is RectTransform)) { Console.WriteLine("no UI element named " + words[1]); continue; }
+                    // A held pointer is lifted first, where it is.
+                    if (Engine.mouseHeld)
+                    {
+                        Engine.mouseHeld = false;
+                        Engine.Run(1);
+                    }
                     Engine.mousePosition = target.transform.position;
                     Engine.mouseHeld = true;
                     Engine.Run(1);
@@ -94,9 +100,16 @@ public static class Program
     static string Status()
     {
         var status = $"frame {Engine.frame}";
-        if (SnakeController.Player is SnakeController player) status += " head " + player.GetHeadTransform().position;
+        if (SnakeController.Player is SnakeController player) status += " head " + Where(player);
         foreach (var rival in UnityEngine.Object.FindObjectsOfType<SnakeController>().Where(s => s != SnakeController.Player))
-            status += $" | {rival.name} {rival.GetHeadTransform().position}";
+            status += $" | {rival.name} {Where(rival)}";
         return status;
+    }
+
+    // A snake has no head until its Start has run, the frame after a load.
+    static string Where(SnakeController snake)
+    {
+        try { return snake.GetHeadTransform().position.ToString(); }
+        catch (NullReferenceException) { return "(not started)"; }
     }
 }

@@ -73,6 +73,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(t, true);
             c.gameObject = this;
             components.Add(c);
+            Engine.version++;
             if (inScene && !Engine.loading && activeInHierarchy) Engine.Enable(c);
             return c;
         }
@@ -272,8 +273,9 @@ namespace UnityEngine
 
         static void Clear()
         {
-            foreach (var g in all) Kill(g);
+            foreach (var g in all.ToList()) Kill(g);
             all.Clear();
+            version++;
             routines.Clear();
             invokes.Clear();
             doomed.Clear();
@@ -293,6 +295,7 @@ namespace UnityEngine
         public static GameObject Prefab(GameObject g)
         {
             foreach (var x in Tree(g, false)) { x.inScene = false; all.Remove(x); }
+            version++;
             return g;
         }
 
@@ -351,7 +354,7 @@ namespace UnityEngine
             {
                 doomed.Remove(d);
                 if (d.obj is GameObject g) { g.transform.parent?.children.Remove(g.transform); Kill(g); }
-                else if (d.obj is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
+                else if (d.obj is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); version++; }
             }
             routines.RemoveAll(c => c.done);
             prevHeld = mouseHeld;
@@ -447,6 +450,7 @@ namespace UnityEngine
         {
             g.inScene = true;
             all.Add(g);
+            version++;
         }
 
         static void Kill(GameObject g)
@@ -457,6 +461,7 @@ namespace UnityEngine
                 foreach (var c in x.components) c.destroyed = true;
                 all.Remove(x);
             }
+            version++;
         }
 
         internal static void Destroy(Object obj, float t)
@@ -474,8 +479,27 @@ namespace UnityEngine
                 foreach (var x in Tree(child.gameObject, activeOnly)) yield return x;
         }
 
+        // Bumped on every change to the scene's objects, their parents or their components.
+        internal static int version;
+        static int orderedVersion = -1;
+        static List<GameObject> ordered;
+        static List<Collider> colliders;
+
         /// <summary>Every scene object in hierarchy order, roots in the order they were made.</summary>
-        internal static IEnumerable<GameObject> Ordered() => all.Where(g => g.transform.parent == null).ToList().SelectMany(g => Tree(g, false));
+        internal static List<GameObject> Ordered()
+        {
+            if (orderedVersion == version) return ordered;
+            ordered = all.Where(g => g.transform.parent == null).ToList().SelectMany(g => Tree(g, false)).ToList();
+            colliders = ordered.SelectMany(g => g.components).OfType<Collider>().ToList();
+            orderedVersion = version;
+            return ordered;
+        }
+
+        internal static List<Collider> Colliders()
+        {
+            Ordered();
+            return colliders;
+        }
 
         static IEnumerable<MonoBehaviour> Behaviours() => Ordered().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>();
 

@@ -83,8 +83,7 @@ namespace UnityEngine
     {
         internal static HashSet<(int, int)> pairs = new HashSet<(int, int)>();
 
-        static List<Collider> Colliders() => Engine.Ordered().Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled && !c.destroyed).ToList();
+        static List<Collider> Colliders() => Engine.Colliders().Where(c => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy).ToList();
 
         static bool Overlap((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b) =>
             a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;

@@ -32,6 +32,7 @@ namespace UnityEngine
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
+            Engine.version++;
             // An object put under a prefab becomes part of the prefab.
             if (newParent != null && !newParent.gameObject.inScene && gameObject.inScene) Engine.Prefab(gameObject);
             if (!worldPositionStays) return;
