@@ -278,6 +278,15 @@ public static class Level
         return pipe;
     }
 
+    /// <summary>The row of finish zones, built by its spawner from beyond the end of the ground.</summary>
+    public static LevelEndSpawner LevelEnd(float z)
+    {
+        var spawner = Obj("LevelEndSpawner", null, new Vector3(0, 0, z)).AddComponent<LevelEndSpawner>();
+        spawner.spacing = 4;
+        spawner.levelEndPrefab = LevelEndPrefab(spawner.spawnThisCountOfLevelEnds, spawner.spacing);
+        return spawner;
+    }
+
     public static void Build()
     {
         var canvas = Basics();
@@ -319,9 +328,7 @@ public static class Level
         Sensor<ConfettiSensor>("ConfettiSensor", null, new Vector3(0, 1, 95), new Vector3(7, 3, 0.5f))
             .AddComponent<ParticleSystem>().playOnAwake = false;
 
-        var spawner = Obj("LevelEndSpawner", null, new Vector3(0, 0, 115)).AddComponent<LevelEndSpawner>();
-        spawner.spacing = 4;
-        spawner.levelEndPrefab = LevelEndPrefab(spawner.spawnThisCountOfLevelEnds, spawner.spacing);
+        LevelEnd(115);
 
         Player(canvas);
     }
@@ -455,7 +462,7 @@ public static class Level
         Set(pointer, "tempMultiplierValue", 3);
         Anim(pointer.gameObject, "PointerSwing").playAutomatically = true;
         var getX5 = Button("btn_getX5", content.transform, 0, -200, "", completed.ClickedMultiplier);
-        completed.multiplierText = getX5.GetComponentInChildren<TextMeshProUGUI>();
+        completed.multiplierText = getX5.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
         Button("btn_continue", content.transform, 0, -400, "Continue", completed.ClickedContinue);
         completed.moneySpawnerUI = UI("MoneySpawner", content.transform, 0, 0);
         for (int i = 1; i <= 5; i++)
