@@ -424,7 +424,7 @@ public static class Level
         p.shopHeartDialog = Panel("ShopHeartDialog", ui).gameObject;
         p.heartCapsuleArray = new[] { Hearts(p.shopHeartDialog.transform, 1, 1, 100), Hearts(p.shopHeartDialog.transform, 3, 3, 250) };
         p.btn_closeHeartShop = Button("btn_closeHeartShop", p.shopHeartDialog.transform, 400, 800, "X");
-        p.btn_openCoinShop = Button("btn_openCoinShop", p.shopHeartDialog.transform, 0, -400, "Get coins");
+        p.btn_openCoinShop = Button("btn_openCoinShop", p.shopHeartDialog.transform, 0, -600, "Get coins");
         p.noLivesDialog = Panel("NoLivesDialog", ui).gameObject;
         Text("NoLivesText", p.noLivesDialog.transform, 0, 100, "No lives left!");
         p.btn_noLives = Button("btn_noLives", p.noLivesDialog.transform, 0, -100, "Get lives");
@@ -463,7 +463,7 @@ public static class Level
         Anim(pointer.gameObject, "PointerSwing").playAutomatically = true;
         var getX5 = Button("btn_getX5", content.transform, 0, -200, "", completed.ClickedMultiplier);
         completed.multiplierText = getX5.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
-        Button("btn_continue", content.transform, 0, -400, "Continue", completed.ClickedContinue);
+        Button("btn_continue", content.transform, 0, -500, "Continue", completed.ClickedContinue);
         completed.moneySpawnerUI = UI("MoneySpawner", content.transform, 0, 0);
         for (int i = 1; i <= 5; i++)
         {
@@ -473,7 +473,7 @@ public static class Level
         }
         completed.moneySpawnerUI.SetActive(false);
         content.SetActive(false);
-        p.btn_openHeartShop = Button("btn_openHeartShop", s.failedPanel.transform, 0, -400, "More lives");
+        p.btn_openHeartShop = Button("btn_openHeartShop", s.failedPanel.transform, 0, -600, "More lives");
         return s;
     }
 
