@@ -312,20 +312,22 @@ public static class Level
         var wall = Obstacle("Wall", new Vector3(2, 1, 40), new Vector3(2, 2, 1));
         wall.tag = "CannotGoThrough";
 
-        // Rivals: a smaller one on the left, with a hint under it, and a larger one on the right.
-        var small = Snake("SnakeEnemySmall", new Vector3(-1.5f, 0.6f, 58), 2);
+        // Rivals: a smaller one with a hint under it, which dodges an obstacle and stops at the first stop
+        // sensor, and a larger one on the right further ahead, which stops at the second.
+        var small = Snake("SnakeEnemySmall", new Vector3(-1.5f, 0.6f, 54), 2);
         Sensor<TutorialBoxSensor>("TutorialBoxSensor", small.transform, Vector3.zero, new Vector3(3, 3, 4))
             .GetComponent<TutorialBoxSensor>().typeOfTutorialToShow = TutorialBox.TutorialType.EatSnake;
-        Snake("SnakeEnemyBig", new Vector3(1.5f, 0.6f, 60), 12);
-        Obstacle("Obstacle", new Vector3(-1.5f, 0.75f, 64), new Vector3(1, 1.5f, 1));
-        Sensor<TransparentSensorEnemyStop>("EnemyStop", null, new Vector3(0, 1, 70), new Vector3(7, 3, 0.5f));
+        Obstacle("Obstacle", new Vector3(-1.5f, 0.75f, 58), new Vector3(1, 1.5f, 1));
+        Sensor<TransparentSensorEnemyStop>("EnemyStop", null, new Vector3(0, 1, 63), new Vector3(7, 3, 0.5f));
+        Snake("SnakeEnemyBig", new Vector3(1.5f, 0.6f, 68), 12);
+        Sensor<TransparentSensorEnemyStop>("EnemyStop", null, new Vector3(0, 1, 78), new Vector3(7, 3, 0.5f));
 
-        Pipe(80);
+        Pipe(86);
 
-        var flame = Obstacle("FlameObstacle", new Vector3(2, 0.75f, 90), new Vector3(2, 1.5f, 1));
+        var flame = Obstacle("FlameObstacle", new Vector3(2, 0.75f, 94), new Vector3(2, 1.5f, 1));
         flame.AddComponent<FlameControl>();
         Obj("Flame", flame.transform, new Vector3(0, 1, 0)).AddComponent<UnityEngine.VFX.VisualEffect>();
-        Sensor<ConfettiSensor>("ConfettiSensor", null, new Vector3(0, 1, 95), new Vector3(7, 3, 0.5f))
+        Sensor<ConfettiSensor>("ConfettiSensor", null, new Vector3(0, 1, 97), new Vector3(7, 3, 0.5f))
             .AddComponent<ParticleSystem>().playOnAwake = false;
 
         LevelEnd(115);
