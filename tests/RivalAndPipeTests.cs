@@ -39,7 +39,7 @@ public class RivalAndPipeTests
         Assert.Equal(4, Play.Segments.Count);
         Assert.Single(Object.FindObjectsOfType<SnakeController>());
         Assert.Empty(Object.FindObjectsOfType<EnemySensor>());
-        Assert.Empty(Object.FindObjectsOfType<HeadOfSnake>().Where(h => h.name.Contains("Enemy")));
+        Assert.DoesNotContain(Object.FindObjectsOfType<HeadOfSnake>(), h => h.name.Contains("Enemy"));
     }
 
     [Fact]
