@@ -266,12 +266,9 @@ public static class Level
     public static GameObject Pipe(float z)
     {
         var pipe = Obj("Pipe", null, new Vector3(0, 0, z));
-        var ride = new AnimationClip { length = 1.5f };
+        var ride = Anim(pipe, "PipeRide").clip;
+        ride.length = 1.5f;
         ride.AddEvent(new AnimationEvent { time = 1.2f, functionName = "SetPlayerFree" });
-        var pipeAnimation = pipe.AddComponent<Animation>();
-        pipeAnimation.playAutomatically = false;
-        pipeAnimation.AddClip(ride, "PipeRide");
-        pipeAnimation.clip = ride;
         pipe.AddComponent<SnakeHolder>();
         Sensor<SnakeAnimPositioner>("Positioner", pipe.transform, new Vector3(0, 1, 0), new Vector3(6, 2, 0.5f));
         Collider<BoxCollider>(Obj("EndOfPipe", null, new Vector3(0, 1, z + 3), new Vector3(7, 3, 0.5f)), true);

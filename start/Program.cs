@@ -81,7 +81,6 @@ public static class Program
                     Engine.Run(1);
                     Engine.mouseHeld = false;
                     Engine.Run(1);
-                    Engine.mousePosition = dragSpot;
                     break;
                 case "key" when words.Length > 1 && Enum.TryParse<KeyCode>(words[1], out var key):
                     Engine.mouseHeld = false;

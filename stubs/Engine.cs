@@ -233,7 +233,7 @@ namespace UnityEngine
         public static float mouseX;
         public static Vector3 mousePosition;
         public static HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        internal static bool prevHeld, loading, inEndOfFrame;
+        internal static bool prevHeld, loading;
         internal static List<GameObject> all = new List<GameObject>();
         internal static List<Coroutine> routines = new List<Coroutine>();
         internal static List<Invocation> invokes = new List<Invocation>();
@@ -334,8 +334,7 @@ namespace UnityEngine
                 }
             }
             Physics.Step();
-            foreach (var b in Behaviours().Where(b => b.started).ToList())
-                if (!b.destroyed && b.isActiveAndEnabled) Call(b, "Update");
+            CallStarted("Update");
             foreach (var i in invokes.Where(i => i.at <= time).ToList())
             {
                 if (i.rate > 0) i.at += i.rate; else invokes.Remove(i);
@@ -345,11 +344,8 @@ namespace UnityEngine
             Resume(false);
             foreach (var a in Ordered().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Animation>().ToList())
                 if (a.enabled) a.Tick();
-            foreach (var b in Behaviours().Where(b => b.started).ToList())
-                if (!b.destroyed && b.isActiveAndEnabled) Call(b, "LateUpdate");
-            inEndOfFrame = true;
+            CallStarted("LateUpdate");
             Resume(true);
-            inEndOfFrame = false;
             foreach (var d in doomed.Where(d => d.at <= time).ToList())
             {
                 doomed.Remove(d);
@@ -365,6 +361,13 @@ namespace UnityEngine
                 Note("[scene] load " + index);
                 Load(index);
             }
+        }
+
+        // Update or LateUpdate on every started, active and enabled script.
+        static void CallStarted(string method)
+        {
+            foreach (var b in Behaviours().Where(b => b.started).ToList())
+                if (!b.destroyed && b.isActiveAndEnabled) Call(b, method);
         }
 
         static void Resume(bool endOfFrame)
