@@ -412,36 +412,11 @@ public static class Level
         plus.AddComponent<PlusTextsManager>();
         for (int i = 1; i <= 3; i++) Anim(Text("PlusText" + i, plus.transform, 0, 0, "+1").gameObject, "PlusTextFloat");
 
-        // Shops, dialogs and the payment screens; later siblings are drawn on top.
+        // The game's panels, then the shops, dialogs and payment screens over them; later siblings are drawn on top.
         var p = new GameObject("PaymentCtrl").AddComponent<PaymentCtrl>();
         p.realUrl = paymentUrl;
         p.btn_openCoinShopMain = Button("btn_openCoinShopMain", ui, 400, 780, "+ Coins");
         p.btn_openHeartShopMain = Button("btn_openHeartShopMain", ui, -400, 780, "+ Lives");
-        p.shopDialog = Panel("ShopDialog", ui).gameObject;
-        p.payCapsuleArray = new[] { Pack(p.shopDialog.transform, 1, 1, 100), Pack(p.shopDialog.transform, 2, 5, 600) };
-        p.btn_closeCoinShop = Button("btn_closeCoinShop", p.shopDialog.transform, 400, 800, "X");
-        p.shopHeartDialog = Panel("ShopHeartDialog", ui).gameObject;
-        p.heartCapsuleArray = new[] { Hearts(p.shopHeartDialog.transform, 1, 1, 100), Hearts(p.shopHeartDialog.transform, 3, 3, 250) };
-        p.btn_closeHeartShop = Button("btn_closeHeartShop", p.shopHeartDialog.transform, 400, 800, "X");
-        p.btn_openCoinShop = Button("btn_openCoinShop", p.shopHeartDialog.transform, 0, -600, "Get coins");
-        p.noLivesDialog = Panel("NoLivesDialog", ui).gameObject;
-        Text("NoLivesText", p.noLivesDialog.transform, 0, 100, "No lives left!");
-        p.btn_noLives = Button("btn_noLives", p.noLivesDialog.transform, 0, -100, "Get lives");
-        p.payPanelObj = Panel("PayPanel", ui, true).gameObject;
-        p.depositTxt = Text("Deposit", p.payPanelObj.transform, 0, 200);
-        p.depositCoinTxt = Text("DepositCoins", p.payPanelObj.transform, 0, 100);
-        p.finalCoinTxt = Text("BalanceAfter", p.payPanelObj.transform, 0, 0);
-        p.payButton_final = Button("btn_pay", p.payPanelObj.transform, 0, -200, "Pay");
-        p.finalCloseBtn = Button("btn_payClose", p.payPanelObj.transform, 400, 800, "X");
-        p.paymentPanel = Panel("PaymentPanel", ui).gameObject;
-        p.closeBtn = Button("btn_close", p.paymentPanel.transform, 400, 880, "X");
-        p.waitingObj = Panel("Waiting", ui).gameObject;
-        p.depositFailObj = Panel("DepositFailed", ui, true).gameObject;
-        Text("DepositFailedText", p.depositFailObj.transform, 0, 100, "Deposit failed");
-        p.depositFailCloseBtn = Button("btn_depositFailClose", p.depositFailObj.transform, 0, -100, "OK");
-        var webView = Engine.Prefab(new GameObject("UniWebView"));
-        p.uniWebView = webView.AddComponent<UniWebView>();
-
         s.failedPanel = Panel("FailedPanel", ui).gameObject;
         var failed = s.failedPanel.AddComponent<FailedPanelManager>();
         Text("FailedText", s.failedPanel.transform, 0, 200, "Level Failed");
@@ -472,6 +447,31 @@ public static class Level
         }
         completed.moneySpawnerUI.SetActive(false);
         content.SetActive(false);
+        p.shopHeartDialog = Panel("ShopHeartDialog", ui).gameObject;
+        p.heartCapsuleArray = new[] { Hearts(p.shopHeartDialog.transform, 1, 1, 100), Hearts(p.shopHeartDialog.transform, 3, 3, 250) };
+        p.btn_closeHeartShop = Button("btn_closeHeartShop", p.shopHeartDialog.transform, 400, 800, "X");
+        p.btn_openCoinShop = Button("btn_openCoinShop", p.shopHeartDialog.transform, 0, -600, "Get coins");
+        p.shopDialog = Panel("ShopDialog", ui).gameObject;
+        p.payCapsuleArray = new[] { Pack(p.shopDialog.transform, 1, 1, 100), Pack(p.shopDialog.transform, 2, 5, 600) };
+        p.btn_closeCoinShop = Button("btn_closeCoinShop", p.shopDialog.transform, 400, 800, "X");
+        p.noLivesDialog = Panel("NoLivesDialog", ui).gameObject;
+        Text("NoLivesText", p.noLivesDialog.transform, 0, 100, "No lives left!");
+        p.btn_noLives = Button("btn_noLives", p.noLivesDialog.transform, 0, -100, "Get lives");
+        p.payPanelObj = Panel("PayPanel", ui, true).gameObject;
+        p.depositTxt = Text("Deposit", p.payPanelObj.transform, 0, 200);
+        p.depositCoinTxt = Text("DepositCoins", p.payPanelObj.transform, 0, 100);
+        p.finalCoinTxt = Text("BalanceAfter", p.payPanelObj.transform, 0, 0);
+        p.payButton_final = Button("btn_pay", p.payPanelObj.transform, 0, -200, "Pay");
+        p.finalCloseBtn = Button("btn_payClose", p.payPanelObj.transform, 400, 800, "X");
+        p.paymentPanel = Panel("PaymentPanel", ui).gameObject;
+        p.closeBtn = Button("btn_close", p.paymentPanel.transform, 400, 880, "X");
+        p.waitingObj = Panel("Waiting", ui).gameObject;
+        p.depositFailObj = Panel("DepositFailed", ui, true).gameObject;
+        Text("DepositFailedText", p.depositFailObj.transform, 0, 100, "Deposit failed");
+        p.depositFailCloseBtn = Button("btn_depositFailClose", p.depositFailObj.transform, 0, -100, "OK");
+        var webView = Engine.Prefab(new GameObject("UniWebView"));
+        p.uniWebView = webView.AddComponent<UniWebView>();
+
         p.btn_openHeartShop = Button("btn_openHeartShop", s.failedPanel.transform, 0, -600, "More lives");
         return s;
     }

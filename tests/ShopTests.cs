@@ -67,6 +67,22 @@ public class ShopTests
     }
 
     [Fact]
+    public void AShopOpensOverThePanelOrShopThatOpensIt()
+    {
+        Play.Track(() => Level.Obstacle("Obstacle", new Vector3(0, 0.75f, 2), Vector3.one * 1.5f), ("Money", 150));
+        Play.Run(60);
+        Play.Click("btn_openHeartShop");
+        Play.Click("btn_hearts1");
+        Assert.Equal(50, PlayerPrefs.GetInt("Money"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Life"));
+        Play.Click("btn_openCoinShop");
+        Play.Click("btn_coinPack1");
+        Assert.True(Play.Shown("PayPanel"));
+        Assert.Equal("$1", Play.Text("Deposit"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Life"));
+    }
+
+    [Fact]
     public void TheNoLivesDialogLeadsToTheHeartShop()
     {
         Play.Track(null, ("Life", 0));
