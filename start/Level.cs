@@ -3,7 +3,6 @@
 // 1080 x 1920 screen. Tests build their own small arrangements from the same pieces.
 using System;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -50,10 +49,6 @@ public static class Level
         }
         return a;
     }
-
-    // Sets a private [SerializeField] value, as the inspector would.
-    public static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
     public static GameObject UI(string name, Transform parent, float x, float y, float width = 0, float height = 0)
     {
@@ -262,12 +257,15 @@ public static class Level
         return player;
     }
 
-    /// <summary>A pipe at z: its clip carries the head and frees it by an event; the end of the pipe frees it too.</summary>
+    /// <summary>A pipe at z: its clip carries the head up over the end of the pipe to the exit at z + 6 and frees it
+    /// there by an event; the end of the pipe frees it too.</summary>
     public static GameObject Pipe(float z)
     {
         var pipe = Obj("Pipe", null, new Vector3(0, 0, z));
         var ride = Anim(pipe, "PipeRide").clip;
         ride.length = 1.5f;
+        ride.SetCurve("Positioner", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 3.5f)));
+        ride.SetCurve("Positioner", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1.2f, 6)));
         ride.AddEvent(new AnimationEvent { time = 1.2f, functionName = "SetPlayerFree" });
         pipe.AddComponent<SnakeHolder>();
         Sensor<SnakeAnimPositioner>("Positioner", pipe.transform, new Vector3(0, 1, 0), new Vector3(6, 2, 0.5f));
@@ -433,8 +431,11 @@ public static class Level
         Anim(multiplierBar, "MultiplierX2", "MultiplierX3", "MultiplierX4", "MultiplierX5");
         var pointer = UI("Pointer", multiplierBar.transform, 0, 0).AddComponent<PointerChoose>();
         pointer.multiplierAnim = multiplierBar.GetComponent<Animation>();
-        Set(pointer, "tempMultiplierValue", 3);
-        Anim(pointer.gameObject, "PointerSwing").playAutomatically = true;
+        var swing = Anim(pointer.gameObject, "PointerSwing");
+        swing.playAutomatically = true;
+        swing.clip.length = 2;
+        swing.clip.wrapMode = WrapMode.Loop;
+        swing.clip.SetCurve("", typeof(PointerChoose), "tempMultiplierValue", new AnimationCurve(new Keyframe(0, 2), new Keyframe(1, 5), new Keyframe(2, 2)));
         var getX5 = Button("btn_getX5", content.transform, 0, -200, "", completed.ClickedMultiplier);
         completed.multiplierText = getX5.transform.GetChild(0).GetComponent<TextMeshProUGUI>();
         Button("btn_continue", content.transform, 0, -500, "Continue", completed.ClickedContinue);

@@ -50,9 +50,10 @@ public class FinishTests
     }
 
     [Fact]
-    public void ContinuePaysThePointersMultiplierOnceAndTheLandedCoinsLoadTheNextLevel()
+    public void ContinuePaysTheMultiplierTheSwingHasReachedOnceAndTheLandedCoinsLoadTheNextLevel()
     {
         Completed();
+        Play.Wait(30);
         Assert.Equal("100", Play.Text("Offer"));
         Assert.Equal("Level 1\nCompleted!", Play.Text("LevelCompleted"));
         Assert.Equal("GET X5", Play.Text("btn_getX5Label"));
@@ -60,11 +61,11 @@ public class FinishTests
         Play.Click("btn_continue");
         Assert.Equal(5, PlayerPrefs.GetInt("Money"));
         Play.Wait(60);
-        Assert.Equal(305, PlayerPrefs.GetInt("Money"));
+        Assert.Equal(405, PlayerPrefs.GetInt("Money"));
         Assert.Equal(2, PlayerPrefs.GetInt("Level"));
-        Assert.Single(Play.lines, "[animation] Canvas/MultiplierBar: MultiplierX3");
+        Assert.Single(Play.lines, "[animation] Canvas/MultiplierBar: MultiplierX4");
         Assert.Contains("[scene] load 0", Play.lines);
-        Assert.Equal("305", Play.Text("Money"));
+        Assert.Equal("405", Play.Text("Money"));
     }
 
     [Fact]

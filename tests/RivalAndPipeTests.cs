@@ -98,7 +98,7 @@ public class RivalAndPipeTests
     }
 
     [Fact]
-    public void ThePipeCarriesTheHeadWithSteeringLockedUntilItsEventFreesItAndItEasesDown()
+    public void ThePipeCarriesTheHeadOverItWithSteeringLockedUntilItsEventFreesItAndItEasesDown()
     {
         Play.Track(() => Level.Pipe(3), ("Length", 3));
         Play.Run(60);
@@ -106,13 +106,15 @@ public class RivalAndPipeTests
         Assert.Equal(positioner, Play.Head.parent);
         Assert.Contains("[animation] Pipe: PipeRide", Play.lines);
         Play.Drag(2, 10);
-        Assert.True(Vector3.Distance(new Vector3(0, 1, 3), Play.Head.position) < 0.01f);
-        Assert.Equal(2f, Play.Segments[0].transform.position.z, 2);
+        Assert.True(Vector3.Distance(positioner.position, Play.Head.position) < 0.01f);
+        Assert.Equal(0f, Play.Head.position.x);
+        Assert.True(Play.Head.position.y > 2 && Play.Head.position.z > 4);
 
         Play.Wait(90);
         Assert.Contains("SetPlayerFree", Play.lines);
         Assert.Null(Play.Head.parent);
         Assert.Equal(0.6f, Play.Head.position.y, 1);
+        Assert.Equal(9f, Play.Head.position.z, 1);
         Play.Drag(2, 10);
         Assert.True(Play.Head.position.x > 1);
     }
