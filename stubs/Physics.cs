@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's physics (UnityEngine): colliders as world boxes (centre and size scaled by
-// lossyScale, rotation left out), trigger enters, raycasts and ClosestPoint. No gravity and no forces: a
-// Rigidbody only marks its object for triggers.
+// lossyScale, rotation left out), trigger enters, raycasts and ClosestPoint. For trigger enters a SphereCollider,
+// or a CapsuleCollider no taller than its diameter, is a sphere, which touches another sphere when their centres
+// are nearer than the sum of their radii and a box when the box's closest point lies within its radius. No
+// gravity and no forces: a Rigidbody only marks its object for triggers.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -28,6 +30,15 @@ namespace UnityEngine
             var (min, max) = Box();
             return new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
         }
+
+        // A round collider's world centre and radius; none for a box.
+        internal virtual (Vector3 centre, float radius)? Sphere() => null;
+
+        internal (Vector3, float) Round(float radius)
+        {
+            var s = transform.lossyScale;
+            return (transform.TransformPoint(center), radius * System.Math.Max(Mathf.Abs(s.x), System.Math.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))));
+        }
     }
 
     public class BoxCollider : Collider
@@ -40,6 +51,7 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         internal override Vector3 LocalSize => Vector3.one * radius * 2;
+        internal override (Vector3 centre, float radius)? Sphere() => Round(radius);
     }
 
     public class CapsuleCollider : Collider
@@ -55,6 +67,7 @@ namespace UnityEngine
                 return direction == 0 ? new Vector3(h, s.y, s.z) : direction == 1 ? new Vector3(s.x, h, s.z) : new Vector3(s.x, s.y, h);
             }
         }
+        internal override (Vector3 centre, float radius)? Sphere() => Mathf.Abs(height) <= radius * 2 ? Round(radius) : null;
     }
 
     public struct LayerMask
@@ -88,12 +101,20 @@ namespace UnityEngine
         static bool Overlap((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b) =>
             a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;
 
+        static bool Overlap(Collider a, Collider b)
+        {
+            var (sa, sb) = (a.Sphere(), b.Sphere());
+            if (sa == null && sb == null) return Overlap(a.Box(), b.Box());
+            if (sa != null && sb != null) return Vector3.Distance(sa.Value.centre, sb.Value.centre) < sa.Value.radius + sb.Value.radius;
+            var (centre, radius) = sa ?? sb.Value;
+            return Vector3.Distance((sa == null ? a : b).ClosestPoint(centre), centre) < radius;
+        }
+
         // Sends OnTriggerEnter to the scripts of both objects when a trigger starts to overlap another collider
         // and one of the two has a Rigidbody on its object or a parent.
         internal static void Step()
         {
             var cols = Colliders();
-            var boxes = cols.Select(c => c.Box()).ToList();
             var bodies = cols.Select(c => c.GetComponentInParent<Rigidbody>()).ToList();
             var now = new HashSet<(int, int)>();
             var entered = new List<(Collider, Collider)>();
@@ -102,7 +123,7 @@ namespace UnityEngine
                 {
                     Collider a = cols[i], b = cols[j];
                     if (!a.isTrigger && !b.isTrigger || bodies[i] == null && bodies[j] == null || a.gameObject == b.gameObject || bodies[i] == bodies[j]) continue;
-                    if (!Overlap(boxes[i], boxes[j])) continue;
+                    if (!Overlap(a, b)) continue;
                     var key = a.id < b.id ? (a.id, b.id) : (b.id, a.id);
                     now.Add(key);
                     if (!pairs.Contains(key)) entered.Add((a, b));

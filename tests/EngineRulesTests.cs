@@ -26,6 +26,18 @@ public class EngineRulesTests
     }
 
     [Fact]
+    public void RoundTriggersTouchOnlyWhenTheirCentresAreNearerThanTheSumOfTheirRadii()
+    {
+        Play.Track(() =>
+        {
+            Level.Pickup(new Vector3(0.75f, 1.35f, 2));
+            Level.Pickup(new Vector3(0.6f, 1.2f, 4));
+        });
+        Play.Run(120);
+        Assert.Single(Play.Segments);
+    }
+
+    [Fact]
     public void StartRunsBeforeTheFirstUpdateNotAtSetActive()
     {
         Play.Track(null, ("Money", 7));

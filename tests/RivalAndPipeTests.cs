@@ -43,6 +43,16 @@ public class RivalAndPipeTests
     }
 
     [Fact]
+    public void AGoodRivalsHeadMetOffItsCentreLineIsEatenWhole()
+    {
+        Play.Track(() => Rival(0.6f, 3.02f, 1), ("Length", 2));
+        Play.Run(90);
+        Assert.Equal(2, Play.Segments.Count);
+        Assert.Single(Object.FindObjectsOfType<SnakeController>());
+        Assert.Empty(Object.FindObjectsOfType<EnemySensor>());
+    }
+
+    [Fact]
     public void ALargerRivalIsColouredBadAndIsAWallWhosePartsAreNotBitten()
     {
         SnakeController rival = null;
