@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems), the
 // TextMesh Pro texts (TMPro) and scene loading (UnityEngine.SceneManagement). A UI element is a RectTransform
-// whose position is in screen pixels and whose sizeDelta is its screen rectangle; texts report each change.
+// whose position is in screen pixels and whose sizeDelta is its screen rectangle; texts report each change,
+// and images their fill and colour.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
@@ -42,12 +43,39 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color = Color.white;
+        Color current = Color.white;
+        public Color color
+        {
+            get => current;
+            set { current = value; Changed(); }
+        }
+        internal virtual void Changed() { }
     }
 
+    // An image reports its fill and colour, each to one decimal, when that changes.
     public class Image : Graphic
     {
-        public float fillAmount = 1f;
+        float fill = 1f;
+        string fillShown = "1.0", colourShown = "(1.0, 1.0, 1.0, 1.0)";
+        public float fillAmount
+        {
+            get => fill;
+            set { fill = value; Changed(); }
+        }
+
+        internal override void Changed()
+        {
+            Report("fill", Tenths(fill), ref fillShown);
+            Report("colour", $"({Tenths(color.r)}, {Tenths(color.g)}, {Tenths(color.b)}, {Tenths(color.a)})", ref colourShown);
+        }
+
+        static string Tenths(float value) => (System.MathF.Round(value, 1) + 0f).ToString("0.0");
+
+        void Report(string what, string value, ref string shown)
+        {
+            if (shown != value && gameObject.inScene && !Engine.loading) Engine.Note(Engine.Label(gameObject) + " " + what + ": " + value);
+            shown = value;
+        }
     }
 
     public class Button : Behaviour
