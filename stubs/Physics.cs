@@ -25,11 +25,10 @@ namespace UnityEngine
             return (c - s, c + s);
         }
 
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            var (min, max) = Box();
-            return new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
-        }
+        public Vector3 ClosestPoint(Vector3 position) => Closest(Box(), position);
+
+        internal static Vector3 Closest((Vector3 min, Vector3 max) box, Vector3 p) =>
+            new Vector3(Mathf.Clamp(p.x, box.min.x, box.max.x), Mathf.Clamp(p.y, box.min.y, box.max.y), Mathf.Clamp(p.z, box.min.z, box.max.z));
 
         // A round collider's world centre and radius; none for a box.
         internal virtual (Vector3 centre, float radius)? Sphere() => null;
@@ -101,13 +100,12 @@ namespace UnityEngine
         static bool Overlap((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b) =>
             a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;
 
-        static bool Overlap(Collider a, Collider b)
+        static bool Overlap((Vector3 min, Vector3 max) a, (Vector3 centre, float radius)? sa, (Vector3 min, Vector3 max) b, (Vector3 centre, float radius)? sb)
         {
-            var (sa, sb) = (a.Sphere(), b.Sphere());
-            if (sa == null && sb == null) return Overlap(a.Box(), b.Box());
+            if (sa == null && sb == null) return Overlap(a, b);
             if (sa != null && sb != null) return Vector3.Distance(sa.Value.centre, sb.Value.centre) < sa.Value.radius + sb.Value.radius;
             var (centre, radius) = sa ?? sb.Value;
-            return Vector3.Distance((sa == null ? a : b).ClosestPoint(centre), centre) < radius;
+            return Vector3.Distance(Collider.Closest(sa == null ? a : b, centre), centre) < radius;
         }
 
         // Sends OnTriggerEnter to the scripts of both objects when a trigger starts to overlap another collider
@@ -115,6 +113,8 @@ namespace UnityEngine
         internal static void Step()
         {
             var cols = Colliders();
+            var boxes = cols.Select(c => c.Box()).ToList();
+            var spheres = cols.Select(c => c.Sphere()).ToList();
             var bodies = cols.Select(c => c.GetComponentInParent<Rigidbody>()).ToList();
             var now = new HashSet<(int, int)>();
             var entered = new List<(Collider, Collider)>();
@@ -123,7 +123,7 @@ namespace UnityEngine
                 {
                     Collider a = cols[i], b = cols[j];
                     if (!a.isTrigger && !b.isTrigger || bodies[i] == null && bodies[j] == null || a.gameObject == b.gameObject || bodies[i] == bodies[j]) continue;
-                    if (!Overlap(a, b)) continue;
+                    if (!Overlap(boxes[i], spheres[i], boxes[j], spheres[j])) continue;
                     var key = a.id < b.id ? (a.id, b.id) : (b.id, a.id);
                     now.Add(key);
                     if (!pairs.Contains(key)) entered.Add((a, b));

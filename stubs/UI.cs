@@ -47,9 +47,9 @@ namespace UnityEngine.UI
         public Color color
         {
             get => current;
-            set { current = value; Changed(); }
+            set { current = value; ColourSet(); }
         }
-        internal virtual void Changed() { }
+        internal virtual void ColourSet() { }
     }
 
     // An image reports its fill and colour, each to one decimal, when that changes.
@@ -60,14 +60,11 @@ namespace UnityEngine.UI
         public float fillAmount
         {
             get => fill;
-            set { fill = value; Changed(); }
+            set { fill = value; Report("fill", Tenths(value), ref fillShown); }
         }
 
-        internal override void Changed()
-        {
-            Report("fill", Tenths(fill), ref fillShown);
+        internal override void ColourSet() =>
             Report("colour", $"({Tenths(color.r)}, {Tenths(color.g)}, {Tenths(color.b)}, {Tenths(color.a)})", ref colourShown);
-        }
 
         static string Tenths(float value) => (System.MathF.Round(value, 1) + 0f).ToString("0.0");
 
