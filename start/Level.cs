@@ -257,8 +257,8 @@ public static class Level
         return player;
     }
 
-    /// <summary>A pipe at z: its clip carries the head up over the end of the pipe to the exit at z + 6 and frees it
-    /// there by an event; the end of the pipe frees it too.</summary>
+    /// <summary>A pipe at z: its clip carries the head up to the exit at z + 6 and frees it there by an event; the end
+    /// of the pipe at z + 7, where the head is back down, frees it too.</summary>
     public static GameObject Pipe(float z)
     {
         var pipe = Obj("Pipe", null, new Vector3(0, 0, z));
@@ -269,7 +269,7 @@ public static class Level
         ride.AddEvent(new AnimationEvent { time = 1.2f, functionName = "SetPlayerFree" });
         pipe.AddComponent<SnakeHolder>();
         Sensor<SnakeAnimPositioner>("Positioner", pipe.transform, new Vector3(0, 1, 0), new Vector3(6, 2, 0.5f));
-        Collider<BoxCollider>(Obj("EndOfPipe", null, new Vector3(0, 1, z + 3), new Vector3(7, 3, 0.5f)), true);
+        Collider<BoxCollider>(Obj("EndOfPipe", null, new Vector3(0, 1, z + 7), new Vector3(7, 3, 0.5f)), true);
         return pipe;
     }
 

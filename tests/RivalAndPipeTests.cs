@@ -127,5 +127,7 @@ public class RivalAndPipeTests
         Assert.Equal(9f, Play.Head.position.z, 1);
         Play.Drag(2, 10);
         Assert.True(Play.Head.position.x > 1);
+        Assert.Null(GameObject.Find("EndOfPipe"));
+        Assert.Equal(2, Play.lines.Count(l => l == "SetPlayerFree"));
     }
 }
