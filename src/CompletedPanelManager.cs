@@ -71,8 +71,12 @@ public class CompletedPanelManager : MonoBehaviour
 
     public void HandleReward()
     {
+        // Paid once, and not after Continue has already paid and advanced the level.
+        if (!canChoose)
+            return;
+
         canChoose = false;
-        int moneyToAdd = 5 * offerMoneyAmount;
+        int moneyToAdd = multiplierValue * offerMoneyAmount;
         // The saved level is advanced before the money animation starts, and every
         // MoneyImageMoving child gets the same total.
         PlayerPrefs.SetInt("Level", PlayerPrefs.GetInt("Level", 1) + 1);

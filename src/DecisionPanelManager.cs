@@ -19,9 +19,9 @@ public class DecisionPanelManager : MonoBehaviour
         // The timer stays hidden for enableTimerAfterSeconds.
         timer.SetActive(false);
         Invoke("EnableTimer", enableTimerAfterSeconds);
-        // Level is 1-based, so both arrays need at least Level entries.
-        decisionText1.text = firstDecisions[PlayerPrefs.GetInt("Level",1)-1];
-        decisionText2.text = secondDecisions[PlayerPrefs.GetInt("Level", 1) - 1];
+        // Level is 1-based; past the last entry the decisions start over, as the scenes do.
+        decisionText1.text = firstDecisions[(PlayerPrefs.GetInt("Level",1)-1) % firstDecisions.Length];
+        decisionText2.text = secondDecisions[(PlayerPrefs.GetInt("Level", 1) - 1) % secondDecisions.Length];
 
     }
 

@@ -39,6 +39,7 @@ public class GateObstacle : MonoBehaviour
                 Destroy(invisibleObstacle, 2);
             }
             GameObject hitParticle = Instantiate(Resources.Load("HitParticle") as GameObject, other.ClosestPoint(transform.position), Quaternion.identity);
+            Destroy(hitParticle, 2.5f);
             Destroy(transform.parent.gameObject);
         }
     }

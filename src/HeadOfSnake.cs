@@ -184,7 +184,7 @@ public class HeadOfSnake : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
-        transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+        transform.position = new Vector3(transform.position.x, tempTargetOnY, transform.position.z);
         snakeController.bodyPartsFollowRegardless = false;
     }
 

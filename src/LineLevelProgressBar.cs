@@ -31,13 +31,14 @@ public class LineLevelProgressBar : MonoBehaviour
 
     private void Update()
     {
-        // fillSpeed is used directly as the Lerp fraction, clamped to 0..1.
-        lineBar_ProgressBar.fillAmount = Mathf.Lerp(lineBar_ProgressBar.fillAmount, targetFillAmount, fillSpeed);
+        // Each frame the bar moves fillSpeed * deltaTime of the way to the target.
+        lineBar_ProgressBar.fillAmount = Mathf.Lerp(lineBar_ProgressBar.fillAmount, targetFillAmount, fillSpeed * Time.deltaTime);
     }
 
     void FillUp()
     {
-        int level = PlayerPrefs.GetInt("Level", 1);
+        // Past the last circle the bar starts over, as the scenes do.
+        int level = (PlayerPrefs.GetInt("Level", 1) - 1) % completedCircles.Count + 1;
         // Circles up to the saved level are shown, and only the last one plays its Animation.
         for (int i = 0; i < level; i++)
         {
@@ -47,8 +48,8 @@ public class LineLevelProgressBar : MonoBehaviour
         }
 
         lineBar_ProgressBar.fillAmount = fillAmounts[level-1] ;
-        // fillAmounts needs Level+1 entries. The bar starts at the previous level's value and
-        // eases toward this one.
+        // fillAmounts needs one entry more than there are circles. The bar starts at the previous
+        // level's value and eases toward this one.
         targetFillAmount = fillAmounts[level];
     }
 }

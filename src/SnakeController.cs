@@ -105,7 +105,7 @@ public class SnakeController : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android)
         {
             speedHorizontal = speedHorizontalMobile;
-            delayedOnX = 7.5f;
+            delayedOnX = delayedOnX_Android;
         }
 
         // The head is created as a separate scene object, not as a child, so its movement is

@@ -71,11 +71,13 @@ public class FinishTests
     [Fact]
     public void GetX5PaysFiveTimesTheOfferAfterTheAdOnce()
     {
-        Completed();
+        var completed = Completed();
         Play.Click("btn_getX5");
         Play.Click("btn_getX5");
         Play.Click("btn_continue");
         Assert.Single(Play.lines, "[ad] rewarded ad watched");
+        // The ad service reporting the reward a second time pays and advances nothing more.
+        completed.HandleReward();
         Play.Wait(60);
         Assert.Equal(505, PlayerPrefs.GetInt("Money"));
         Assert.Equal(2, PlayerPrefs.GetInt("Level"));

@@ -14,9 +14,16 @@ public class ScreenTests
         Assert.Equal("Grow 3", Play.Text("Decision1"));
         Assert.Equal("Eat 3", Play.Text("Decision2"));
         Assert.Equal(3, Object.FindObjectsOfType<Image>().Count(i => i.name == "Done"));
-        Assert.Equal(0.3f, GameObject.Find("Line").GetComponent<Image>().fillAmount, 3);
         Play.Run(100);
+        Assert.Equal(0.3f, GameObject.Find("Line").GetComponent<Image>().fillAmount, 2);
         Assert.InRange(GameObject.Find("ProgressBar").GetComponent<Image>().fillAmount, 0.4f, 0.6f);
+
+        // Past the last entry (the level has ten) the bar and the choices start over.
+        Play.Track(null, ("Level", 11));
+        Play.Wait(1);
+        Assert.Equal("Grow 1", Play.Text("Decision1"));
+        Assert.Equal(1, Object.FindObjectsOfType<Image>().Count(i => i.name == "Done"));
+        Assert.Equal(0, Engine.errors);
     }
 
     [Fact]
