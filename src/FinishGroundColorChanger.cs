@@ -6,11 +6,11 @@ public class FinishGroundColorChanger : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        int unity = transform.parent.GetSiblingIndex();
-        while (unity > groundMats.Length - 1)
+        int groundMatIndex = transform.parent.GetSiblingIndex();
+        while (groundMatIndex > groundMats.Length - 1)
         {
-            unity -= groundMats.Length;
+            groundMatIndex -= groundMats.Length;
         }
-        GetComponent<MeshRenderer>().material = groundMats[unity];
+        GetComponent<MeshRenderer>().material = groundMats[groundMatIndex];
     }
 }
