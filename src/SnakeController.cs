@@ -550,21 +550,21 @@ public class SnakeController : MonoBehaviour
             // The multiplier is read from the target label: characters 1 and 2 hold the digits,
             // and character 0 is skipped. Any other length leaves the multiplier at 1.
             string inputText = targetTransform.parent.parent.GetComponentInChildren<TextMeshPro>().text;
-            int x = 1;
+            int multiplier = 1;
             if (inputText.Length == 2)
             {
-                x = int.Parse(inputText[1].ToString());
+                multiplier = int.Parse(inputText[1].ToString());
             }
             else if (inputText.Length == 3)
             {
-                x = int.Parse(inputText[1].ToString() + inputText[2].ToString());
+                multiplier = int.Parse(inputText[1].ToString() + inputText[2].ToString());
             }
 
-            Debug.Log("WON__" + x);
+            Debug.Log("WON__" + multiplier);
             Destroy(Instantiate(Resources.Load("Confetti") as GameObject, head.transform.position + Vector3.forward * 2f, Quaternion.identity), 7);
             head.transform.GetChild(0).gameObject.SetActive(false);
             completedPanel.SetActive(true);
-            completedPanel.GetComponent<CompletedPanelManager>().offerMoneyAmountMulitplierGround = x;
+            completedPanel.GetComponent<CompletedPanelManager>().offerMoneyAmountMulitplierGround = multiplier;
             // This component removes itself, so Update stops and the body no longer follows.
             Destroy(this);
         }
