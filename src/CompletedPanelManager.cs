@@ -51,7 +51,7 @@ public class CompletedPanelManager : MonoBehaviour
         tempMoneyText.text = PlayerPrefs.GetInt("Money", 0).ToString();
 
         //OfferMoneyText is equal to value from animation curve on result panel for that level
-        offerMoneyAmount = (int)offerMoneyCurve.Evaluate((float)PlayerPrefs.GetInt("Level", 1)) + PlayerPrefs.GetInt("Income", 0);
+        offerMoneyAmount = (int)offerMoneyCurve.Evaluate(PlayerPrefs.GetInt("Level", 1)) + PlayerPrefs.GetInt("Income", 0);
         // The offer is the curve at the saved level, truncated to int, plus Income, then
         // multiplied. A curve of 40, income 10 and multiplier 2 gives 100.
         Debug.Log("OFFERING MONEY: " + offerMoneyAmount + " * " + offerMoneyAmountMulitplierGround);

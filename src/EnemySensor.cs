@@ -58,7 +58,6 @@ public class EnemySensor : MonoBehaviour
 	void ChooseRandomPosOnX()
 	{
 		head.GetComponent<HeadOfSnake>().SetWiggle(false);
-		float _clampMovementOnX = snakeController.clampMovementOnX;
-		transform.position = new Vector3(Random.Range(-_clampMovementOnX, _clampMovementOnX), transform.position.y, transform.position.z);
+		transform.position = new Vector3(Random.Range(-snakeController.clampMovementOnX, snakeController.clampMovementOnX), transform.position.y, transform.position.z);
 	}
 }
