@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The engine's rules that the jobs rest on, seen through the level's pieces.
+// The engine's rules that the game's scripts rely on, seen through the level's pieces.
 public class EngineRulesTests
 {
     [Fact]
